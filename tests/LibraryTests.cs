@@ -48,6 +48,9 @@ namespace SelraRix.Tests
 			Assert.Equal("three", x.get_xml("b@id=3"));
 			Assert.Equal("three", x.get_xml("b", c));
 			Assert.Equal("", x.get_xml("a/x"));
+			x.read_xmlBuff("<root><多媒体><图片 属性1=\"23\" 属性2=\"40\"><阿>wrong</阿></图片><图片 属性1=\"23\" 属性2=\"43\"><阿>right</阿></图片></多媒体></root>");
+			Assert.Equal("right", x.get_xml("多媒体/图片[属性1=23,属性2=43]/阿"));
+			Assert.Equal("right", x.get_xml("多媒体/图片@属性1=23,属性2=43/阿"));
 		}
 
 		[Fact]

@@ -158,14 +158,16 @@ namespace SelraRix
 			}
 			catch{}
 			
-			Match m = Regex.Match(attr_str,@"(.*?)=(?:(.*))");
-			string attr_name = m.Groups[1].ToString().Trim(); 
-			string attr_value = m.Groups[2].ToString().Trim();
+			MatchCollection mc = Regex.Matches(attr_str,@"([^,]*?)=([^,]*)"); //属性1=23,属性2=43
 			XmlNodeList tempCardList2 = NOWnode.GetElementsByTagName(tag_name);
 
 			foreach (XmlNode tempNode in tempCardList2)
 			{
-				if (((XmlElement)tempNode).GetAttribute(attr_name)==attr_value)
+				int ok_num = 0;
+				foreach (Match m in mc)
+					if (((XmlElement)tempNode).GetAttribute(m.Groups[1].ToString().Trim())==m.Groups[2].ToString().Trim())
+						++ok_num;
+				if (ok_num == mc.Count)
 				{
 					NOWnode = (XmlElement)tempNode;
 					return NOWnode;				
