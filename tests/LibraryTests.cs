@@ -20,6 +20,7 @@ namespace SelraRix.Tests
 		public void Index_ReadsBackByName()
 		{
 			WJWindex index = new WJWindex();
+			index["name"] = "old";
 			index["name"] = "值";
 			Assert.Equal("值", index["name"]);
 		}
@@ -71,6 +72,9 @@ namespace SelraRix.Tests
 			Assert.True(x.set_xml("c", "<i>x</i>"));
 			Assert.Equal("<i>x</i>", x.get_xml("c"));
 			Assert.False(x.set_xml("a/x", "y"));
+			Assert.False(x.set_xml("x/b", "y"));
+			Assert.False(x.set_xml("a/b[5]/i", "y"));
+			Assert.Equal("one", x.get_xml("a/b"));
 		}
 
 		[Fact]

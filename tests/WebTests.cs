@@ -37,6 +37,8 @@ namespace SelraRix.Tests
 				Assert.StartsWith("POST /up?k=v\n", answer);
 				Assert.Contains("Content-Type: multipart/form-data; boundary=", answer);
 				Assert.Contains("name=\"Filedata\"; filename=\"upload.txt\"\r\nContent-Type: application/octet-stream\r\n\r\nfile content\r\n--", answer);
+				Assert.EndsWith("--\r\n", answer);
+				File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 			} finally {
 				server.Stop();
 			}

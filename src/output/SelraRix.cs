@@ -18,7 +18,7 @@ namespace SelraRix
 				return name[index].ToString();
 			}
 			set {
-				name.Add(index, value);
+				name[index] = value;
 			}
 		}
 	}
@@ -139,6 +139,8 @@ namespace SelraRix
 					attr_str = m.Groups[3].ToString();
 
 				tempNode = NodeHandle_sub(tag_name , attr_str);
+				if (tempNode == null) //中间的节点不存在
+					return null;
 			}
 			return tempNode;
 		}
@@ -391,7 +393,7 @@ namespace SelraRix
 			string strPostHeader = sb.ToString();
 			byte[] postHeaderBytes=Encoding.UTF8.GetBytes(strPostHeader);
 			
-			byte[] boundaryBytes=Encoding.ASCII.GetBytes("\r\n--"+boundary+"\r\n");
+			byte[] boundaryBytes=Encoding.ASCII.GetBytes("\r\n--"+boundary+"--\r\n");
 			FileStream fileStream = new FileStream(uploadfile,FileMode.Open,FileAccess.Read);
 
 			long length = postHeaderBytes.Length + fileStream.Length + boundaryBytes.Length;
@@ -404,8 +406,10 @@ namespace SelraRix
 			int bytesRead = 0;
 			while((bytesRead=fileStream.Read(buffer,0,buffer.Length))!=0)
 				requestStream.Write(buffer,0,bytesRead);
+			fileStream.Close();
 
 			requestStream.Write(boundaryBytes,0,boundaryBytes.Length);
+			requestStream.Close();
 			
 			WebResponse webRespon = httpReq.GetResponse();
 
@@ -413,6 +417,8 @@ namespace SelraRix
 			StreamReader sr = new StreamReader(s);
       
 			string allText= sr.ReadToEnd();
+			sr.Close();
+			webRespon.Close();
 
 			return allText;
 		}
