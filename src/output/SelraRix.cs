@@ -28,7 +28,7 @@ namespace SelraRix
 		private XmlDocument XMLfile;
 		public  XmlElement NOWnode;
 
-        private string fileNane = null; //文件名
+        private string fileName = null; //文件名
 		#region WJWxml封装类
 
 		public WJWxml() //new函数
@@ -40,7 +40,7 @@ namespace SelraRix
 
 		public WJWxml(string xml_file) //new函数，初始化的时候读取文件
 		{
-			fileNane = xml_file;
+			fileName = xml_file;
 			XMLfile = new XmlDocument();
 			XMLfile.Load(xml_file);
 			NOWnode=XMLfile.DocumentElement;
@@ -48,13 +48,13 @@ namespace SelraRix
 
 		public void read_xmlfile(string xml_file)
 		{
-			fileNane = xml_file;
+			fileName = xml_file;
 			XMLfile.Load(xml_file);
 			NOWnode=XMLfile.DocumentElement;
 		}
 		public void read_xmlBuff(string buff)
 		{
-			fileNane = null;
+			fileName = null;
 			XMLfile.LoadXml(buff);
             NOWnode = XMLfile.DocumentElement;
         }
@@ -89,7 +89,7 @@ namespace SelraRix
 
 		public string get_filexml(string path_file_name,string path_attr)//文件名，/树/(多媒体/图片[属性1=23,属性2=43]/阿)
 		{
-            fileNane = null;
+            fileName = null;
 			XMLfile.Load(path_file_name);
             NOWnode = (XmlElement)XMLfile.DocumentElement;
 			XmlNode temp_node = NodeHandle(path_attr);
@@ -315,7 +315,7 @@ namespace SelraRix
 	public class WJWweb
 	{
 		private HttpWebRequest request;
-		private HttpWebResponse responese;
+		private HttpWebResponse response;
 		private CookieContainer cc;
 
 		public WJWweb()
@@ -351,9 +351,9 @@ namespace SelraRix
 				sw.Flush();
 			}
 
-			responese = (HttpWebResponse)request.GetResponse();
-			web = new StreamReader(responese.GetResponseStream(),System.Text.Encoding.UTF8).ReadToEnd();
-			responese.Close();
+			response = (HttpWebResponse)request.GetResponse();
+			web = new StreamReader(response.GetResponseStream(),System.Text.Encoding.UTF8).ReadToEnd();
+			response.Close();
 
 			return web;
 		}
