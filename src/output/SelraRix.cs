@@ -67,7 +67,7 @@ namespace SelraRix
 		public string get_xml(string path_attr) //路径，/树/
 		{
 			try {
-				NOWnode = (XmlElement)XMLfile.DocumentElement;
+				NOWnode = XMLfile.DocumentElement;
 				XmlNode temp_node = NodeHandle(path_attr);
 
 				return getNodeValue(temp_node);
@@ -91,7 +91,7 @@ namespace SelraRix
 		{
             fileName = null;
 			XMLfile.Load(path_file_name);
-            NOWnode = (XmlElement)XMLfile.DocumentElement;
+            NOWnode = XMLfile.DocumentElement;
 			XmlNode temp_node = NodeHandle(path_attr);
 			
 			return getNodeValue(temp_node);
@@ -100,7 +100,7 @@ namespace SelraRix
 		//为特殊标记添加的
 		public string get_xml(string path_attr,string flag) //获得指定节点属性
 		{
-			NOWnode = (XmlElement)XMLfile.DocumentElement;
+			NOWnode = XMLfile.DocumentElement;
 			XmlNode temp_node = NodeHandle(path_attr);
 
 			return ((XmlElement)temp_node).GetAttribute(flag);
@@ -402,7 +402,7 @@ namespace SelraRix
 			Stream requestStream = httpReq.GetRequestStream();
 			
 			requestStream.Write(postHeaderBytes,0,postHeaderBytes.Length);
-			byte[] buffer = new Byte[checked((int)Math.Min(4096, (int)fileStream.Length))];
+			byte[] buffer = new Byte[Math.Min(4096, (int)fileStream.Length)];
 			int bytesRead = 0;
 			while((bytesRead=fileStream.Read(buffer,0,buffer.Length))!=0)
 				requestStream.Write(buffer,0,bytesRead);
